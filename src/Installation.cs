@@ -156,9 +156,9 @@ Before using, close all open instances of Microsoft Visual Studio.";
 				{
 					try
 					{
-						// The substring starts at the last backslash and keeps it, so
+						// The substring starts at the last directory separator and keeps it, so
 						// "c:\src\a.txt" is copied to DestinationDirectory + "\a.txt".
-						File.Copy(fileName, DestinationDirectory + fileName.Substring(fileName.LastIndexOf('\\')), true);
+						File.Copy(fileName, DestinationDirectory + fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar)), true);
 					}
 					catch (Exception Exception)
 					{
