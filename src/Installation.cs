@@ -35,6 +35,11 @@ namespace InstallWizards
 		/// </summary>
 		private static Action action = Action.Help;
 
+		/// <summary>
+		/// Set when a wizard folder or .vsz file could not be copied, so the source is kept.
+		/// </summary>
+		private static bool copyFailed = false;
+
 		[STAThread]
 		private static void Main()
 		{
@@ -111,14 +116,14 @@ Before using, close all open instances of Microsoft Visual Studio.";
 						InstallWizard(VSLanguages.VB, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.vb", destinationRoot, root, "UI", "LocalUIProjectItems.vsdir");
 						InstallWizard(VSLanguages.JSharp, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.jsl", destinationRoot, root, "UI", "ui.vsdir");
 
-						// After installing, the whole source tree is deleted. With the default "."
-						// this is the working directory itself.
-						if (action == Action.Install)
+						// After installing, the whole source tree is deleted, unless a copy failed. With
+						// the default "." this is the working directory itself.
+						if (action == Action.Install && !copyFailed)
 							RemoveFolder(destinationRoot);
 
-						// Uninstall also deletes any ".lic" files left in the source folder. A
-						// failure on one file is reported and the loop goes on.
-						if (action == Action.DeInstall)
+						// Uninstall also deletes any ".lic" files left in the source folder, if it is
+						// still there. A failure on one file is reported and the loop goes on.
+						if (action == Action.DeInstall && Directory.Exists(destinationRoot))
 						{
 							string[] fileNames = Directory.GetFiles(destinationRoot);
 
@@ -162,6 +167,7 @@ Before using, close all open instances of Microsoft Visual Studio.";
 					}
 					catch (Exception Exception)
 					{
+						copyFailed = true;
 						ShowException(Exception);
 					}
 				}
@@ -180,6 +186,7 @@ Before using, close all open instances of Microsoft Visual Studio.";
 			}
 			catch (Exception Exception)
 			{
+				copyFailed = true;
 				ShowException(Exception);
 			}
 		}
@@ -241,6 +248,7 @@ Before using, close all open instances of Microsoft Visual Studio.";
 				// InstallDir points into the IDE folder, for example "C:\VS\Common7\IDE\". Its
 				// trailing backslash adds one to the count of 2, so three cuts leave "C:\VS".
 				root = (string)registryKey.GetValue("InstallDir");
+				registryKey.Close();
 				RemoveDirectoriesAtEndOfString(ref root, 2);
 			}
 			return root;
@@ -354,6 +362,7 @@ Before using, close all open instances of Microsoft Visual Studio.";
 					}
 					catch (Exception Exception)
 					{
+						copyFailed = true;
 						ShowException(Exception);
 					}
 				}

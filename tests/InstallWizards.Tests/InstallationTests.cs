@@ -63,6 +63,11 @@ namespace InstallWizards.Tests
 		[Fact]
 		public void InstallFromWorkingDirectory()
 		{
+			string vsz = Path.Combine(Package, "ProjectItems", "VB7", Wizards[0] + ".vsz");
+			File.Move(vsz, vsz + ".aside");
+			Run(Package, "Error", "/i");
+			Assert.True(Directory.Exists(Package), "a failed copy deleted the source");
+			File.Move(vsz + ".aside", vsz);
 			Run(Package, null, "/i");
 			foreach (string[] language in new[] { CSharp, VB, JSharp })
 				AssertInstalled(language, 1);
@@ -86,10 +91,12 @@ namespace InstallWizards.Tests
 		[Fact]
 		public void DeInstallRemovesWizardsRowsAndLicenceFiles()
 		{
-			Run(folder, null, "/i", SecondPackage());
-			Run(folder, null, "/d", Package);
+			string second = SecondPackage();
+			Run(folder, null, "/i", second);
+			Run(folder, null, "/d", second);
 			foreach (string[] language in new[] { CSharp, VB, JSharp })
 				AssertInstalled(language, 0);
+			Run(folder, null, "/d", Package);
 			Assert.False(File.Exists(Path.Combine(Package, "RADvolution.lic")));
 			Assert.True(File.Exists(Path.Combine(Package, "ReadMe.txt")));
 		}
@@ -165,7 +172,7 @@ namespace InstallWizards.Tests
 
 		/// <summary>
 		/// Runs the program and, when a title is given, waits for its message box and closes it. A
-		/// program still running after 30 seconds is killed and the test fails.
+		/// program that crashes, or is still running after 30 seconds and is killed, fails the test.
 		/// </summary>
 		private void Run(string workingDirectory, string dialogTitle, params string[] arguments)
 		{
@@ -186,6 +193,7 @@ namespace InstallWizards.Tests
 						Execute("xdotool", "key", "--window", window, "Return");
 					}
 					Assert.True(process.WaitForExit(30000), "the program did not end in time");
+					Assert.Equal(0, process.ExitCode);
 				}
 				finally
 				{
