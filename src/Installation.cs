@@ -96,36 +96,36 @@ Before using, close all open instances of Microsoft Visual Studio.";
 					{
 						// By default the wizard files are read from the current working directory.
 						// A second argument replaces it.
-						string destinationRoot = ".";
+						string sourceRoot = ".";
 
 						if (CommandLineArguments.Length > 2 && CommandLineArguments[2].Length > 0)
 						{
-							destinationRoot = CommandLineArguments[2];
+							sourceRoot = CommandLineArguments[2];
 							// With a count of 0, only a trailing backslash is cut, so "c:\a\b\"
 							// becomes "c:\a\b" and later path joins don't double the separator.
-							RemoveDirectoriesAtEndOfString(ref destinationRoot, 0);
+							RemoveDirectoriesAtEndOfString(ref sourceRoot, 0);
 						}
 
 						// The three languages get the same wizard. Only VB uses a differently
 						// named item list in its UI folder.
-						InstallWizard(VSLanguages.CSharp, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.cs", destinationRoot, root, "UI", "ui.vsdir");
-						InstallWizard(VSLanguages.VB, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.vb", destinationRoot, root, "UI", "LocalUIProjectItems.vsdir");
-						InstallWizard(VSLanguages.JSharp, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.jsl", destinationRoot, root, "UI", "ui.vsdir");
+						InstallWizard(VSLanguages.CSharp, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.cs", sourceRoot, root, "UI", "ui.vsdir");
+						InstallWizard(VSLanguages.VB, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.vb", sourceRoot, root, "UI", "LocalUIProjectItems.vsdir");
+						InstallWizard(VSLanguages.JSharp, "RADvolutionWinFormWizard", "Form (RADvolution)", "Form (RADvolution)", "Form.jsl", sourceRoot, root, "UI", "ui.vsdir");
 
-						InstallWizard(VSLanguages.CSharp, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.cs", destinationRoot, root, "UI", "ui.vsdir");
-						InstallWizard(VSLanguages.VB, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.vb", destinationRoot, root, "UI", "LocalUIProjectItems.vsdir");
-						InstallWizard(VSLanguages.JSharp, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.jsl", destinationRoot, root, "UI", "ui.vsdir");
+						InstallWizard(VSLanguages.CSharp, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.cs", sourceRoot, root, "UI", "ui.vsdir");
+						InstallWizard(VSLanguages.VB, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.vb", sourceRoot, root, "UI", "LocalUIProjectItems.vsdir");
+						InstallWizard(VSLanguages.JSharp, "RADvolutionWinApplicationFormWizard", "Application Form (RADvolution)", "Application Form (RADvolution)", "MainForm.jsl", sourceRoot, root, "UI", "ui.vsdir");
 
 						// After installing, the whole source tree is deleted, unless a copy failed. With
 						// the default "." this is the working directory itself.
 						if (action == Action.Install && !copyFailed)
-							RemoveFolder(destinationRoot);
+							RemoveFolder(sourceRoot);
 
 						// Uninstall also deletes any ".lic" files left in the source folder, if it is
 						// still there. A failure on one file is reported and the loop goes on.
-						if (action == Action.DeInstall && Directory.Exists(destinationRoot))
+						if (action == Action.DeInstall && Directory.Exists(sourceRoot))
 						{
-							string[] fileNames = Directory.GetFiles(destinationRoot);
+							string[] fileNames = Directory.GetFiles(sourceRoot);
 
 							foreach (string fileName in fileNames)
 							{
