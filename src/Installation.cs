@@ -58,7 +58,7 @@ namespace InstallWizards
 
 			if (action == Action.Help)
 			{
-				string HelpText = $@"
+				string HelpText = @"
 InstallWizards Help
 -------------------
 
@@ -176,12 +176,11 @@ Before using, close all open instances of Microsoft Visual Studio.";
 
 				foreach (string sourceDirectory in sourceDirectories)
 				{
-					string sourceDir = sourceDirectory;
 					// The destination subfolder name is built the same way, with its leading
 					// backslash kept.
 					string destDir = DestinationDirectory + sourceDirectory.Substring(sourceDirectory.LastIndexOf('\\'));
 
-					RecurseCopyFiles(sourceDir, destDir);
+					RecurseCopyFiles(sourceDirectory, destDir);
 				}
 			}
 			catch (Exception Exception)

@@ -43,9 +43,7 @@ namespace InstallWizards
 		/// </summary>
 		public string GetCompleteRow()
 		{
-			string CompleteRow = "";
-
-			CompleteRow = this.RelativePathName + VSDIRENTRY_SEPARATOR;
+			string CompleteRow = this.RelativePathName + VSDIRENTRY_SEPARATOR;
 			CompleteRow += this.ClassIDPackage + VSDIRENTRY_SEPARATOR;
 			CompleteRow += this.LocalizedName + VSDIRENTRY_SEPARATOR;
 			CompleteRow += this.SortPriority.ToString() + VSDIRENTRY_SEPARATOR;
